@@ -37,3 +37,9 @@ public class GameStateManager{
         OnGameStateChanged?.Invoke(newGameState);
     }
 }
+
+
+public enum GameState{
+    Playing,
+    Paused
+}
