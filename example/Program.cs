@@ -36,11 +36,10 @@ public static class Host
         Load(0);
     }
 
-    // Unity loads a scene at the end of a frame; its Starts run in the next one.
+    // Unity loads a scene at the end of a frame
     public static void Load(int scene)
     {
         SceneManager.LoadScene(scene);
-        Engine.Frame();
         Engine.Frame();
     }
 

@@ -200,9 +200,7 @@ public static class Engine
     {
         Time.deltaTime = 0.02f * Time.timeScale;
         Time.time += Time.deltaTime;
-        foreach (var behaviour in All<MonoBehaviour>())
-            if (behaviour.enabled && Live(behaviour) && started.Add(behaviour))
-                Send(behaviour, "Start");
+        StartPending();
         Physics2D.Simulate(Time.deltaTime);
         foreach (var behaviour in All<MonoBehaviour>())
             if (behaviour.enabled && Live(behaviour) && started.Contains(behaviour))
@@ -217,7 +215,15 @@ public static class Engine
             Remove(gameObject);
         destroying.Clear();
         SceneManager.LoadPending();
+        StartPending(); // what this frame loaded or made starts before the host looks at it
         Input.NextFrame();
+    }
+
+    static void StartPending()
+    {
+        foreach (var behaviour in All<MonoBehaviour>())
+            if (behaviour.enabled && Live(behaviour) && started.Add(behaviour))
+                Send(behaviour, "Start");
     }
 
     internal static void Resume(Routine routine)
