@@ -114,6 +114,11 @@ public class GameTests
         Assert.InRange(Player.position.x, 18, 22);
         Assert.Equal(((int)Player.position.x).ToString(), Text("ScoreText"));
         Assert.Equal(Player.position.x + behind, Host.Find("Main Camera").transform.position.x, 3);
+        // the difficulty goes up once at 500, however many frames the score stays there
+        Player.position = new Vector3(499.5f, 0.5f, 0);
+        Host.Find("StartGround").transform.position = new Vector3(499.5f, -0.5f, 0);
+        Do("wait 0.5");
+        Assert.Equal(10.05f, Get<Rigidbody2D>("Player").velocity.x, 3);
     }
 
     [Fact]

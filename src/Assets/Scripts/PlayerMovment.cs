@@ -81,7 +81,7 @@ public class PlayerMovment : MonoBehaviour{
     // Update is called once per frame
     private void Update(){
     
-        if(score%500 == 0){
+        if(score%500 == 0 && score/500 != perviousDiffculty){
             Diffculty();
         }   
 
