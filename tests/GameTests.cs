@@ -216,6 +216,14 @@ public class GameTests
     }
 
     [Fact]
+    public void GravityIsRestoredWhenTheSceneEndsDuringTheGravityPower()
+    {
+        ChooseDoor2(21);
+        Do("press Escape", "click PauseButton.MainMenu");
+        Assert.Equal(-9.81f, Physics2D.gravity.y);
+    }
+
+    [Fact]
     public void WrongDoorGivesNoPowerAndThePlayerRunsOn()
     {
         ChooseDoor2(1);

@@ -48,6 +48,11 @@ public class PowerUp : MonoBehaviour {
         Actions.OnDoorChoose -= DoorDestory;
         Actions.OnDoorChoose -= PowerAfterDoor;
     }
+
+    private void OnDestroy()
+    {
+        Physics2D.gravity = new Vector2(0, -9.81f);
+    }
     // Start is called before the first frame update
     private void Start()
     {
