@@ -20,8 +20,8 @@ public class PowerUp : MonoBehaviour {
     private float timer;
 
     private int randomPower;
-    private int random;
-    private int radm;
+    private int powerDoor;
+    private int secondPowerDoor;
     private bool ifRightDoor;
     private bool playerGotThePower;
 
@@ -39,13 +39,13 @@ public class PowerUp : MonoBehaviour {
     public static int doorNo = -1;
     private void OnEnable()
     {
-        Actions.OnDoorChoose += DoorDestory;
+        Actions.OnDoorChoose += DoorDestroy;
         Actions.OnDoorChoose += PowerAfterDoor;
     }
 
     private void OnDisable()
     {
-        Actions.OnDoorChoose -= DoorDestory;
+        Actions.OnDoorChoose -= DoorDestroy;
         Actions.OnDoorChoose -= PowerAfterDoor;
     }
 
@@ -77,7 +77,7 @@ public class PowerUp : MonoBehaviour {
     // Update is called once per frame
     private void Update()
     {
-        if (PlayerMovment.score - transform.position.x > 20.0f && !playerGotThePower)
+        if (PlayerMovment.score - transform.position.x > lifeSpan && !playerGotThePower)
         {
             PowerEnd();
         }
@@ -103,13 +103,13 @@ public class PowerUp : MonoBehaviour {
             Transform doorHoldingChildren = door.GetComponent<Transform>();
             
             int location = 0;
-            random = UnityEngine.Random.Range(0, 3);
-            radm = UnityEngine.Random.Range(0, 3);
+            powerDoor = UnityEngine.Random.Range(0, 3);
+            secondPowerDoor = UnityEngine.Random.Range(0, 3);
 
-            Debug.Log(random.ToString() + "     " + radm.ToString());
+            Debug.Log(powerDoor.ToString() + "     " + secondPowerDoor.ToString());
             foreach (Transform childDoor in doorHoldingChildren){
                 
-                if(location == random || location == radm){ //for 3 doors
+                if(location == powerDoor || location == secondPowerDoor){ //for 3 doors
                     doorHavingPower[location] = true;
                 }
                 else{
@@ -143,7 +143,7 @@ public class PowerUp : MonoBehaviour {
         camera.transform.GetChild(1).gameObject.SetActive(false);
     }
 
-    private void DoorDestory()
+    private void DoorDestroy()
     {
         Destroy(door);
     }
