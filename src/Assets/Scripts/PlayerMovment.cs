@@ -7,13 +7,13 @@ public class PlayerMovment : MonoBehaviour{
     private Rigidbody2D rb;
     
     public int speed = 10;
-    private float diffculty = 1f;
+    private float difficulty = 1f;
     public int jump;
     public LayerMask ground;
     private Collider2D playerCollider;
     private Animator animator;
     public static int score;
-    private float perviousDiffculty;
+    private float previousDifficulty;
     public TextMeshProUGUI scoreUI;
     public TextMeshProUGUI highScoreUI;
     public static bool isGameOver;
@@ -51,14 +51,14 @@ public class PlayerMovment : MonoBehaviour{
         animator = GetComponent<Animator>();
         
         Actions.OnColliderEnter += OnGameStateChanged;
-        Actions.OnDoorChoose += OnGameStateChangedRevet;
+        Actions.OnDoorChoose += OnGameStateChangedRevert;
         Actions.OnUnpause += OnGameUnpause;
         isGameOver = false;
     }
 
     private void OnDestroy()
     {
-        Actions.OnDoorChoose -= OnGameStateChangedRevet;
+        Actions.OnDoorChoose -= OnGameStateChangedRevert;
         Actions.OnColliderEnter -= OnGameStateChanged;
         Actions.OnUnpause -= OnGameUnpause;
     }
@@ -81,8 +81,8 @@ public class PlayerMovment : MonoBehaviour{
     // Update is called once per frame
     private void Update(){
     
-        if(score%500 == 0 && score/500 != perviousDiffculty){
-            Diffculty();
+        if(score%500 == 0 && score/500 != previousDifficulty){
+            Difficulty();
         }   
 
         bool isTouchingLayers = isGround();
@@ -102,7 +102,7 @@ public class PlayerMovment : MonoBehaviour{
 
             animator.SetBool("Jump", !isTouchingLayers);
 
-            rb.velocity = new Vector2(speed * diffculty, rb.velocity.y);
+            rb.velocity = new Vector2(speed * difficulty, rb.velocity.y);
 
             score = (int)transform.position.x;
             scoreUI.text = score.ToString();
@@ -119,10 +119,10 @@ public class PlayerMovment : MonoBehaviour{
         }
     }
 
-    void Diffculty(){
-        perviousDiffculty = score/500;
-        if(perviousDiffculty > 0)
-            diffculty += perviousDiffculty * 0.005f;
+    void Difficulty(){
+        previousDifficulty = score/500;
+        if(previousDifficulty > 0)
+            difficulty += previousDifficulty * 0.005f;
     }
 
     private bool isGround()
@@ -147,9 +147,7 @@ public class PlayerMovment : MonoBehaviour{
         lastScore.color = Color.magenta;
         lastScore.text = " Score:" + score.ToString();
         
-        int highScore = 0;
-
-        highScore = PlayerPrefs.GetInt("HighScore");
+        int highScore = PlayerPrefs.GetInt("HighScore");
             
         if (highScore < score){
             particleHighScore.SetActive(true);
@@ -216,7 +214,7 @@ public class PlayerMovment : MonoBehaviour{
         this.enabled = false;
     }
 
-    private void OnGameStateChangedRevet()
+    private void OnGameStateChangedRevert()
     {
         this.enabled = true;
         speed = 10;
