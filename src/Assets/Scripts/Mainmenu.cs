@@ -17,7 +17,7 @@ public class Mainmenu : MonoBehaviour{
     [SerializeField]
     private GameObject bindPanelMobile;
     [SerializeField]
-    private TMPro.TMP_Dropdown graphicsDropdown;
+    private TMP_Dropdown graphicsDropdown;
     [SerializeField]
     private Animator animator;
     public AudioMixer audioMixer;
@@ -45,7 +45,7 @@ public class Mainmenu : MonoBehaviour{
 
         List<string> options = new List<string>();
 
-        int currnetResolutionIndex = 0;
+        int currentResolutionIndex = 0;
         for (int i = 0; i < resolutions.Length; i++)
         {
             string option = resolutions[i].width + " x " + resolutions[i].height;
@@ -53,12 +53,12 @@ public class Mainmenu : MonoBehaviour{
 
             if (resolutions[i].width == Screen.currentResolution.width && resolutions[i].height == Screen.currentResolution.height)
             {
-                currnetResolutionIndex = i;
+                currentResolutionIndex = i;
             }
         }
 
         resolutionDropdown.AddOptions(options);
-        resolutionDropdown.value = currnetResolutionIndex;
+        resolutionDropdown.value = currentResolutionIndex;
         resolutionDropdown.RefreshShownValue();
         
     }

@@ -46,7 +46,7 @@ public class PauseMenu : MonoBehaviour
 
         List<string> options = new List<string>();
 
-        int currnetResolutionIndex = 0;
+        int currentResolutionIndex = 0;
         for (int i = 0; i < resolutions.Length; i++)
         {
             string option = resolutions[i].width + " x " + resolutions[i].height;
@@ -54,11 +54,11 @@ public class PauseMenu : MonoBehaviour
 
             if (resolutions[i].width == Screen.currentResolution.width && resolutions[i].height == Screen.currentResolution.height)
             {
-                currnetResolutionIndex = i;
+                currentResolutionIndex = i;
             }
         }
         resolutionDropdown.AddOptions(options);
-        resolutionDropdown.value = currnetResolutionIndex;
+        resolutionDropdown.value = currentResolutionIndex;
         resolutionDropdown.RefreshShownValue();
     }
     // Update is called once per frame
